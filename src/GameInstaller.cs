@@ -20,6 +20,7 @@ public class GameInstaller : MonoInstaller
         // DataManager.Initialize.
         Container.BindInterfacesAndSelfTo<DataManager>().AsSingle();
         Container.BindInterfacesAndSelfTo<MazeGenerator>().AsSingle();
+        Container.BindInterfacesAndSelfTo<FileDataHandler>().AsSingle();
         _InstallFactory();
     }
     #endregion Zenject

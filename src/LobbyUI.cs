@@ -1,6 +1,7 @@
 using UnityEngine;
 using Zenject;
 using UnityEngine.UI;
+using UnityEngine.Purchasing;
 using UniRx;
 using DG.Tweening;
 using System;
@@ -144,6 +145,7 @@ public class LobbyUI : MonoBehaviour, IInitializable
 
     public void OnClickNoAds()
     {
+        Billing.Purchase("noads", _thirdPartyManager.OnPurchaseSuccess, _thirdPartyManager.OnPurchaseFailed);
 	}
 
     public void OnClickSettings()

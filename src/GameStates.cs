@@ -1,0 +1,8 @@
+public enum GameStates
+{
+    GameLoading,
+    Lobby,
+    Playing,
+    GameOver,
+    Result
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// FollowEnemy mazes crumble behind the player once play starts.
+/// </summary>
+public enum MazeMode
+{
+    Normal,
+    FollowEnemy
+}
