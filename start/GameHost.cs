@@ -21,7 +21,7 @@ public class GameHost
     public readonly Mesh ActiveMesh = new Mesh { name = "Active" };
     public Action AfterFrame;
 
-    private readonly Dictionary<string, GameObject> _panels = new Dictionary<string, GameObject>();
+    public readonly Dictionary<string, GameObject> Panels = new Dictionary<string, GameObject>();
     private readonly Text _progressText, _countDownText;
     private readonly RectTransform _tooltipBox;
     private readonly Button _noAdsButton, _settingsButton, _tooltipButton;
@@ -52,7 +52,7 @@ public class GameHost
         }
         GameObject Panel(GameObject canvas, string name, Type type)
         {
-            return _panels[name] = Child(canvas, name, type);
+            return Panels[name] = Child(canvas, name, type);
         }
         Text Label(GameObject parent, string name, string text, params Type[] effects)
         {
@@ -76,7 +76,7 @@ public class GameHost
         _lobbyUI = lobby.GetComponent<LobbyUI>();
         _noAdsButton = Child(lobby, "NoAdsButton", typeof(Button)).GetComponent<Button>();
         _settingsButton = Child(lobby, "SettingsButton", typeof(Button)).GetComponent<Button>();
-        var settingsPanel = _panels["Settings"] = Child(lobby, "SettingsPanel");
+        var settingsPanel = Panels["Settings"] = Child(lobby, "SettingsPanel");
         settingsPanel.SetActive(false);
         Label(lobby, "TapText", "TAP TO START", typeof(BlinkTextUI));
         _Set(_lobbyUI, "_noadsBtn", _noAdsButton);
@@ -270,7 +270,7 @@ public class GameHost
             text.Append($" | time {_countDownText.text}");
         if (head != null)
             text.Append($" | head ({head.x},{head.y})");
-        var shown = _panels.Where(p => p.Value.activeInHierarchy).Select(p => p.Key).ToList();
+        var shown = Panels.Where(p => p.Value.activeInHierarchy).Select(p => p.Key).ToList();
         if (_tooltipBox.gameObject.activeInHierarchy && _tooltipBox.sizeDelta.x > 0f)
             shown.Add("Tooltip");
         if (_noAdsButton.gameObject.activeInHierarchy)
