@@ -462,7 +462,7 @@ namespace UnityEngine.SceneManagement
             foreach (var pair in map.Where(p => p.Key is Component))
                 for (var type = pair.Key.GetType(); type != typeof(Component); type = type.BaseType)
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!field.IsNotSerialized && !field.IsInitOnly && (field.IsPublic || field.IsDefined(typeof(SerializeField))))
+                        if (!field.IsInitOnly && (field.IsPublic || field.IsDefined(typeof(SerializeField))))
                             field.SetValue(pair.Value, _CopyValue(field.GetValue(pair.Key), map));
             return clone;
         }
