@@ -140,12 +140,13 @@ public class GameHost
         installer.InstallBindings();
 
         // The scene's ZenjectBinding components.
+        var sceneBehaviours = roots.SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>()).ToList();
         Container.BindInstance(camera.GetComponent<FixedCam>()).WithId("Main");
         foreach (var type in new[] { typeof(ThirdPartyManager), typeof(AudioHandler), typeof(VibrationsHandler), typeof(MaxMediation),
             typeof(LobbyUI), typeof(CommonUI), typeof(InGameUI), typeof(ResultUI), typeof(GameOverUI) })
-            Container.BindInterfacesAndSelfTo(type).FromInstance(roots.SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>()).First(type.IsInstanceOfType));
+            Container.BindInterfacesAndSelfTo(type).FromInstance(sceneBehaviours.First(type.IsInstanceOfType));
 
-        roots.SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>()).ToList().ForEach(Container.Inject);
+        sceneBehaviours.ForEach(Container.Inject);
         Engine.loading = false;
         roots.ForEach(Engine.Awaken);
         Container.ResolveAll<IInitializable>().ForEach(i => i.Initialize());

@@ -166,10 +166,7 @@ namespace UnityEngine
         {
             bool was = activeInHierarchy;
             activeSelf = value;
-            if (was && !activeInHierarchy)
-                Engine.Disable(this);
-            else if (!was && activeInHierarchy)
-                Engine.Awaken(this);
+            Engine.Refresh(this, was);
         }
 
         internal Component _Attach(Component component)
@@ -214,10 +211,7 @@ namespace UnityEngine
             newParent?.children.Add(this);
             if (worldPositionStays)
                 position = world;
-            if (was && !gameObject.activeInHierarchy)
-                Engine.Disable(gameObject);
-            else if (!was && gameObject.activeInHierarchy)
-                Engine.Awaken(gameObject);
+            Engine.Refresh(gameObject, was);
         }
     }
 
@@ -405,6 +399,15 @@ namespace UnityEngine.SceneManagement
             }
             foreach (var child in root.transform.children.ToList())
                 Awaken(child.gameObject);
+        }
+
+        /// <summary>Sends the messages for a change of activeInHierarchy from what it was.</summary>
+        internal static void Refresh(GameObject root, bool wasActive)
+        {
+            if (wasActive && !root.activeInHierarchy)
+                Disable(root);
+            else if (!wasActive && root.activeInHierarchy)
+                Awaken(root);
         }
 
         internal static void Disable(GameObject root)
