@@ -34,4 +34,10 @@ public class BlinkTextUI : MonoBehaviour
         // Fades alpha to 0.6 and back, 0.9 s each way, looping forever.
         _sequence.Append(_target.DOFade(0.6f, 0.9f)).Append(_target.DOColor(_originColor, 0.9f)).SetLoops(-1);
     }
+
+    private void OnDisable()
+    {
+        // The endless blink stops while the text is hidden or destroyed; OnEnable starts it again.
+        _sequence.Kill();
+    }
 }

@@ -22,6 +22,8 @@ public class CommonUI : MonoBehaviour, IInitializable
 
     private GameStates _gameState;
 
+    private Tween _tooltipTween;
+
     private string [] _tooltips = new []
     {
         "Tap & Hold to Rewind",
@@ -104,13 +106,14 @@ public class CommonUI : MonoBehaviour, IInitializable
 			_tooltipBox.sizeDelta = new Vector2(0, 150);
 			_tooltipBox.GetComponentInChildren<Text>().text = toolTip;
 			
-			_tooltipBox.DOSizeDelta(new Vector2(500f, 150f), 0.5f);
+			_tooltipTween = _tooltipBox.DOSizeDelta(new Vector2(500f, 150f), 0.5f);
 		}
     }
 
     public void OnClickToolTip()
     {
-        // Collapsing back to zero width dismisses the box.
+        // Collapsing back to zero width dismisses the box; a widening still running is stopped.
+        _tooltipTween?.Kill();
         _tooltipBox.sizeDelta = new Vector2(0, 150);
     }
 

@@ -367,10 +367,10 @@ public class DataManager : IInitializable
         {
             try
             {
-                // The string is persisted before parsing. If parsing throws, the stored string is
-                // already replaced while the in-memory list stays as it was.
-                StageList = RemoteSettings.GetString("StageList");
-                string[] str = StageList.Split(',');
+                // The string is persisted only after every entry parsed. If parsing throws, both the
+                // stored string and the in-memory list stay as they were.
+                string stageList = RemoteSettings.GetString("StageList");
+                string[] str = stageList.Split(',');
                 List<int> list = new List<int>();
                 foreach (var s in str)
                 {
@@ -379,10 +379,14 @@ public class DataManager : IInitializable
 
                 // Swapped in only after every entry parsed, so a bad list never leaves a
                 // half-built _stageList.
+                StageList = stageList;
                 _stageList = list;
                 _SetStageIdx();
             }
-            catch { }
+            catch (System.Exception e)
+            {
+                Debug.LogError(e);
+            }
         }
     }
 

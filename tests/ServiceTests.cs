@@ -96,6 +96,10 @@ public class ServiceTests
         UnityEngine.RemoteSettings.status = 500;
         UnityEngine.RemoteSettings.ForceUpdate();
         Assert.Equal(3, s.Data.BossPerStage);
+
+        s.RemoteSettingsFile = null;
+        s.Start();
+        Assert.Equal((4, "3,4,4"), (s.Game.ActiveMaze.size, s.Data.StageList));
     }
 
     [Fact]

@@ -56,6 +56,11 @@ public class StartTests
         Assert.Contains("Tooltip", s.Status);
         s.Do("tooltip");
         Assert.DoesNotContain("Tooltip", s.Status);
+
+        s.Start();
+        s.Do("tooltip");
+        s.Host.Run(0.6f);
+        Assert.DoesNotContain("Tooltip", s.Status);
     }
 
     [Fact]
