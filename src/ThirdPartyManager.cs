@@ -283,41 +283,37 @@ public class ThirdPartyManager : MonoBehaviour, IDisposable, IInitializable
 	{
 		var tutParams = new Dictionary<string, object>();
 				
-		string pdile_log = FBLogConst.Access;
 		tutParams["Group"] = _dataManager.UserKey;
 		
-		FB.LogAppEvent(pdile_log,parameters: tutParams);
+		FB.LogAppEvent(FBLogConst.Access,parameters: tutParams);
 	}
 	
 	public void FBShowInterstitialLog()
 	{
 		var tutParams = new Dictionary<string, object>();
 				
-		string pdile_log = FBLogConst.IS;
 		tutParams["Group"] = _dataManager.UserKey;
 		
-		FB.LogAppEvent(pdile_log,parameters: tutParams);
+		FB.LogAppEvent(FBLogConst.IS,parameters: tutParams);
 	}
 	
 	public void FBGameTryLog()
 	{
 		var tutParams = new Dictionary<string, object>();
 				
-		string pdile_log = FBLogConst.GameTry;
 		tutParams["Group"] = _dataManager.UserKey;
 		
-		FB.LogAppEvent(pdile_log,parameters: tutParams);
+		FB.LogAppEvent(FBLogConst.GameTry,parameters: tutParams);
 	}
 	
 	public void FBClearStageLog(int stage)
 	{
 		var tutParams = new Dictionary<string, object>();
 				
-		string pdile_log = FBLogConst.ClearStage;
 		// The stage is sent as a string.
 		tutParams["Stage"] = stage.ToString();
 		tutParams["Group"] = _dataManager.UserKey;
 		
-		FB.LogAppEvent(pdile_log,parameters: tutParams);
+		FB.LogAppEvent(FBLogConst.ClearStage,parameters: tutParams);
 	}
 }
