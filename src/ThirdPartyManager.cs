@@ -281,39 +281,39 @@ public class ThirdPartyManager : MonoBehaviour, IDisposable, IInitializable
 	
 	public void FBAccessAppLog()
 	{
-		var tutParams = new Dictionary<string, object>();
+		var eventParams = new Dictionary<string, object>();
 				
-		tutParams["Group"] = _dataManager.UserKey;
+		eventParams["Group"] = _dataManager.UserKey;
 		
-		FB.LogAppEvent(FBLogConst.Access,parameters: tutParams);
+		FB.LogAppEvent(FBLogConst.Access,parameters: eventParams);
 	}
 	
 	public void FBShowInterstitialLog()
 	{
-		var tutParams = new Dictionary<string, object>();
+		var eventParams = new Dictionary<string, object>();
 				
-		tutParams["Group"] = _dataManager.UserKey;
+		eventParams["Group"] = _dataManager.UserKey;
 		
-		FB.LogAppEvent(FBLogConst.IS,parameters: tutParams);
+		FB.LogAppEvent(FBLogConst.IS,parameters: eventParams);
 	}
 	
 	public void FBGameTryLog()
 	{
-		var tutParams = new Dictionary<string, object>();
+		var eventParams = new Dictionary<string, object>();
 				
-		tutParams["Group"] = _dataManager.UserKey;
+		eventParams["Group"] = _dataManager.UserKey;
 		
-		FB.LogAppEvent(FBLogConst.GameTry,parameters: tutParams);
+		FB.LogAppEvent(FBLogConst.GameTry,parameters: eventParams);
 	}
 	
 	public void FBClearStageLog(int stage)
 	{
-		var tutParams = new Dictionary<string, object>();
+		var eventParams = new Dictionary<string, object>();
 				
 		// The stage is sent as a string.
-		tutParams["Stage"] = stage.ToString();
-		tutParams["Group"] = _dataManager.UserKey;
+		eventParams["Stage"] = stage.ToString();
+		eventParams["Group"] = _dataManager.UserKey;
 		
-		FB.LogAppEvent(FBLogConst.ClearStage,parameters: tutParams);
+		FB.LogAppEvent(FBLogConst.ClearStage,parameters: eventParams);
 	}
 }
